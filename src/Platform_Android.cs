@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Platform_Android : MonoBehaviour {
+	private void Awake() {
+	}
+}

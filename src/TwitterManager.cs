@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class TwitterManager : MonoBehaviour
+{
+    
+    public Texture2D bg;
+    public Texture2D bg_alt;
+
+
+    public Texture2D[] font;
+
+    public Vector2[] center;
+
+    public Texture2D test;
+
+    public static TwitterManager instance { get; private set; }
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public static void UploadScoreBrag()
+    {
+        List<int> scores = new List<int>(2);
+
+
+        scores.Add(Game.Score > 0 ? Game.Score : Stats.PreviousScore_unsafe);
+        if (!Game.NewHighScore)
+            scores.Add(Stats.HighestScore);
+
+        var bg = Game.NewHighScore ? instance.bg_alt :  instance.bg;
+        var newtex = new Texture2D(bg.width, bg.height, TextureFormat.RGB24, false);
+        newtex.SetPixels32(bg.GetPixels32());
+
+        for (int i = 0; i < scores.Count; i++)
+        {
+
+            var sub = instance.font[i];
+
+            var score = scores[i].ToString();
+            Debug.Log(score);
+
+            int w = sub.width / 10;
+            int h = sub.height;
+
+            int x = bg.height - (int)instance.center[i].y - h / 2;
+            int y = (int)instance.center[i].x - (w * score.Length / 2);
+
+            foreach (var c in score)
+            {
+                for (int a = 0; a < w; a++)
+                {
+                    for (int b = 0; b < h; b++)
+                    {
+                        var col_sub = sub.GetPixel(a + (c - 48) * w, b);
+                        var col = newtex.GetPixel(y + a, x + b);
+
+                        col = col * (1 - col_sub.a);
+                        col = col + col_sub * col_sub.a;
+                        col.a = 1;
+                        newtex.SetPixel(y + a, x + b, col);
+                    }
+                }
+                y += w;
+            }
+        }
+
+
+        string text;
+        if (Game.NewHighScore )
+            text = "I got a new highscore of " + Stats.HighestScore + " in #LoopMania";
+        else
+            text = "I just scored " + Game.Score + " in #LoopMania";
+    }
+}
