@@ -365,7 +365,7 @@ public class Game : MonoBehaviour
         {
             // 512x1 line texture, white except the last 64 pixels (448–511), which darken by up to
             // a quarter along a quadratic ease.
-            TextureCreator tc = new TextureCreator(width: 512, height: 1, padding: 8, wrap: true);
+            TextureCreator tc = new TextureCreator(width: 512, height: 1, bpp: 8, wrap: true);
 
             // init with all white
             tc.SetAllPixels(1f);
@@ -836,6 +836,9 @@ public class Game : MonoBehaviour
         el_Circles_bg.material.SetColor("_BGcolor", camera.backgroundColor);
         el_Circles.material.SetColor("_BGcolor", camera.backgroundColor);
 
+        foreach (Ring ring in Ring.activerings)
+            ring.Draw();
+
         for (int i = 0; i < DotManager.all.Count; i++)
         {
             DotManager.all[i].Draw();
@@ -934,6 +937,8 @@ public class Game : MonoBehaviour
         o.transform.parent = Instance.transform;
 
         Powerup.Manager.OnLevelUp();
+
+        Ring.Create();
     }
 
     #region Functions
@@ -944,6 +949,8 @@ public class Game : MonoBehaviour
         ClearState();
         // Level 1 makes Playing true. Game-start handlers run after the reset.
         Level = 1;
+
+        Ring.Create();
 
         foreach (System.Action a in on_GameStarted)
             a();

@@ -170,7 +170,7 @@ public class GlobalCounter : MonoBehaviour
 
             url.Append("?");
             url.Append("coins="); url.Append(count);
-            url.Append("&checksum="); url.Append((uint) (coins_new) ^ mask ^ mask2);
+            url.Append("&checksum="); url.Append((uint) (count) ^ mask ^ mask2);
             url.Append("&id="); url.Append(id.ToString());
         }
 

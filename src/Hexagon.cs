@@ -24,6 +24,8 @@ public struct Hexagon {
     private const float RowHeight = 0.8660254f; // Mathf.Sqrt(3f)/2;                               
 
 
+    public const int VertexCount = 6;
+
     public static readonly Hexagon Identity         = new Hexagon();
     public static readonly Circle IdentityCircle    = new Circle( Vector2.zero, Radius );
 

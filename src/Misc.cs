@@ -153,7 +153,7 @@ public static class Misc
 	/// <summary>
 	/// Returns the radian equivalent of the given degree
 	/// </summary>
-	public static float ToRadians(float f)
+	public static float ToRadians(this float f)
 	{
 		return f * Mathf.Deg2Rad;
 	}
@@ -161,7 +161,7 @@ public static class Misc
 	/// <summary>
 	/// Returns the degree equivalent of the given radian.
 	/// </summary>
-	public static float ToDegrees(float f)
+	public static float ToDegrees(this float f)
 	{
 		return f * Mathf.Rad2Deg;
 	}
@@ -191,7 +191,7 @@ public static class Misc
 	/// <summary>
 	/// Returns a normal in the direction of the radian value
 	/// </summary>
-	public static Vector2 ToNormal(float r)
+	public static Vector2 ToNormal(this float r)
 	{
 		return new Vector2(Mathf.Cos(r),Mathf.Sin(r));
 	}
@@ -199,7 +199,7 @@ public static class Misc
 	/// <summary>
 	/// Returns a normal in the direction of the radian value, with the given magnitude
 	/// </summary>
-	public static Vector2 ToVector(float magnitude, float r)
+	public static Vector2 ToVector(this float magnitude, float r)
 	{
 		return ToNormal(r)*magnitude;
 	}
@@ -276,7 +276,7 @@ public static class Misc
 	public static float DeltaRadians(float a, float b)
 	{ return ToRadians(Mathf.DeltaAngle(ToDegrees(a), ToDegrees(b))); }
 	
-	public static float RoundRadians(float r)
+	public static float RoundRadians(this float r)
 	{
 		// % keeps the sign, so negatives are shifted up: -0.5 becomes about 5.783.
 		r %= Mathf.PI*2;

@@ -9,9 +9,9 @@ public class TextureCreator {
 
     /// <summary>
     /// bpp picks the format: 8 gives Alpha8, 24 gives RGB24, 32 gives ARGB32; any other value
-    /// throws.
+    /// throws. wrap picks repeat or clamp at the edges.
     /// </summary>
-    public TextureCreator(int width, int height, int bpp = 32, bool mipmap = true) {
+    public TextureCreator(int width, int height, int bpp = 32, bool mipmap = true, bool wrap = true) {
         TextureFormat format;
 
         switch (bpp) {
@@ -30,7 +30,7 @@ public class TextureCreator {
 
         data = new Texture2D(width, height, format, mipmap);
         // Repeat wrapping makes the texture tile when UVs run past 0..1.
-        data.wrapMode = TextureWrapMode.Repeat;
+        data.wrapMode = wrap ? TextureWrapMode.Repeat : TextureWrapMode.Clamp;
     }
 
     public int width {

@@ -72,5 +72,9 @@ public class TwitterManager : MonoBehaviour
             text = "I got a new highscore of " + Stats.HighestScore + " in #LoopMania";
         else
             text = "I just scored " + Game.Score + " in #LoopMania";
+
+        newtex.Apply();
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "scorebrag.png"), newtex.EncodeToPNG());
+        Application.OpenURL("https://twitter.com/intent/tweet?text=" + System.Uri.EscapeDataString(text));
     }
 }

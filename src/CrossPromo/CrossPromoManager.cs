@@ -16,6 +16,7 @@ namespace CrossPromo
 
         public static CrossPromoManager instance;
         private static SupportedPlatform platform;
+        internal static SupportedPlatform Platform { get { return platform; } }
 
         public static void Init( string bundle, SupportedPlatform platform)
         {
