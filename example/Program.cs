@@ -31,6 +31,8 @@ public static class Program
             Vector3 p = scene.camera.WorldToScreenPoint(button.Value.transform.position);
             Console.WriteLine("button " + button.Key + " at " + (int)p.x + " " + (int)p.y);
         }
+        Vector3 r = scene.camera.WorldToScreenPoint(scene.returnButton.transform.position);
+        Console.WriteLine("button Return (in a game) at " + (int)r.x + " " + (int)r.y);
         Console.WriteLine(State());
 
         string line;

@@ -96,11 +96,11 @@ public class LineSegmentPath
 			Vector2 norm = seg.normal;
 			var delta = new Vector2(-norm.y,norm.x)*thickness*0.5f; // Half thickness, towards the left of the segment
 			
-			Vector2 t1,t3; // v1 and v3 of the last segment's triangles. If it doesn't exist, we're drawing the first one
+			Vector2 t1,t3; // the end corners (t4 and t2) of the last segment's triangles. If it doesn't exist, we're drawing the first one
 			if(i>0)
 			{
-				t1 = triangles[(i-1)*6+0];
-				t3 = triangles[(i-1)*6+1];
+				t1 = triangles[(i-1)*6+3];
+				t3 = triangles[(i-1)*6+2];
 			}
 			else
 			{
@@ -123,7 +123,7 @@ public class LineSegmentPath
 				var seg2 = new LineSegment(seg2main.axis+delta, seg2main.end+delta);	// A version of the segment, with double the length, then shifted into place
 				var seg2b = new LineSegment(seg2main.axis-delta, seg2main.end-delta);
 				
-				var seg1main = new LineSegment(nextseg.axis, nextseg.end+nextseg.delta);
+				var seg1main = new LineSegment(nextseg.axis-nextseg.delta, nextseg.end);	// lengthened backwards, towards the joint
 				var seg1 = new LineSegment(seg1main.axis+delta2, seg1main.end+delta2);
 				var seg1b = new LineSegment(seg1main.axis-delta2, seg1main.end-delta2);
 				
