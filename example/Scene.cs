@@ -58,9 +58,9 @@ public class Scene
         game.camera_ = camera;
         game.el_Circles_bg = circles_bg;
         game.el_Circles = circles;
-        game.sfx_coin = Clip("coin");
-        game.sfx_thud = Clip("thud");
-        game.sfx_destruction = Clip("destruction");
+        game.sfx_coin = Clip("coin", 0.1f);
+        game.sfx_thud = Clip("thud", 0.1f);
+        game.sfx_destruction = Clip("destruction", 0.1f);
         game.template_OnHighScore = HighScorePrefab();
         game.object_LevelUp = Text(prefabs.transform, "LevelUp", "LEVEL UP", Vector3.zero, typeof(TemporaryLifespan), typeof(MatchRingColor), typeof(OrientedToScene)).gameObject;
         game.object_LevelUp.GetComponent<TemporaryLifespan>().lifespan = 1.5f;
@@ -92,8 +92,8 @@ public class Scene
             if (e == SoundManager.SoundEvent.Null) continue;
             SoundManager.SoundDefinition d = new SoundManager.SoundDefinition();
             d.soundEvent = e;
-            d.clip = Clip(e.ToString());
             d.isVoice = e.ToString().StartsWith("Bonus_");
+            d.clip = Clip(e.ToString(), d.isVoice ? 1f : 0.1f);
             sound.definitions.Add(d);
         }
 
@@ -262,10 +262,10 @@ public class Scene
         return t;
     }
 
-    static AudioClip Clip(string name)
+    static AudioClip Clip(string name, float seconds)
     {
-        // A blank tenth of a second.
-        return AudioClip.Create(name, 4410, 1, 44100, false);
+        // Blank sound.
+        return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
     }
 
     GameObject Root(string name, Vector3 position)

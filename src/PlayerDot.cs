@@ -20,6 +20,7 @@ public class PlayerDot : Dot
 
 	bool counted = false;
 	float distance_unsaved;
+	Vector2 xy_counted;
 
 	public override void Initialize()
 	{
@@ -45,6 +46,7 @@ public class PlayerDot : Dot
 		scores_delayed.Clear();
 		JumpKillCounter = 0;
 		distance_unsaved = 0;
+		xy_counted = position_xy;
 	}
 
 	public override void OnSpawn()
@@ -60,18 +62,14 @@ public class PlayerDot : Dot
 		base.OnRemoved();
 	}
 
-	public override void UpdatePosition(float t)
-	{
-		Vector2 xy_prev = position_xy;
-		base.UpdatePosition(t);
-
-		if (!Killed)
-			distance_unsaved += (position_xy - xy_prev).magnitude;
-	}
-
 	public override void UpdateLogic()
 	{
 		base.UpdateLogic();
+
+		// Once a frame, after every dot has moved.
+		if (!Killed)
+			distance_unsaved += (position_xy - xy_counted).magnitude;
+		xy_counted = position_xy;
 
 		if (Killed || !Game.Clicked) return;
 

@@ -115,12 +115,10 @@ public class PlayerTests
     {
         World.Instance.NewGame();
         SinkCoins();
-        Program.Wait(0.3f);
         Click();
         PlayerDot p = P;
-        Enemy e = PlaceEnemy(p.position_circle + 0.5f);
-        Frame();
-        e.KilledBy(p);
+        // Off the jump's path, killed while the player is in the air.
+        PlaceEnemy(p.position_circle + 0.25f).KilledBy(p);
         Game.ScoreItem item = p.scores_delayed.Peek();
         int score = Game.Score;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -51,7 +52,7 @@ public class ServiceTests
     static void UseServer(bool on) => Environment.SetEnvironmentVariable("GAME_WEB_BASE", on ? Web : null);
 
     /// <summary>A condition that also lets real time pass, for replies over the network.</summary>
-    static Func<bool> Net(Func<bool> c) => () => c() || (Thread.Sleep(2) != null && false);
+    static Func<bool> Net(Func<bool> c) => () => { if (c()) return true; Thread.Sleep(2); return false; };
 
     static string Capture(Action a)
     {
@@ -89,5 +90,125 @@ public class ServiceTests
         Assert.Equal(Game.Score, PlayGameServices.Scores["LEADERBOARD_ID_SCORE"]);
         Assert.Equal(Game.Level, PlayGameServices.Scores["LEADERBOARD_ID_LEVEL"]);
         Assert.Contains("ACHIEVEMENT_ID_GAMES_PLAYED_1", PlayGameServices.UnlockedAchievements);
+    }
+
+    /// <summary>Runs frames until the counter starts a contact and has its answer; the contact's time.</summary>
+    static float NextContact()
+    {
+        Assert.True(World.WaitFor(Net(() => !GlobalCounter.refreshing), 10f));
+        Assert.True(World.WaitFor(() => GlobalCounter.refreshing, 61f));
+        float at = Time.realtimeSinceStartup;
+        Assert.True(World.WaitFor(Net(() => !GlobalCounter.refreshing), 10f));
+        return at;
+    }
+
+    [Fact]
+    public void CoinsOfAFailedUploadAreGivenBackAndSentByTheNextContact()
+    {
+        try
+        {
+            // Settle: a game over counts the coins so far, and a contact with the server sends them.
+            World.Instance.NewGame();
+            KillPlayer();
+            UseServer(true);
+            float at = NextContact();
+            ulong total = ServerTotal();
+
+            // No server. The counter allows one contact per 60 s and its Update contacts as soon as it
+            // may, so the game ends on the very frame that the limit runs out (Game updates first).
+            UseServer(false);
+            int coins = Stats.Coins;
+            PlayForCoins();
+            while (Time.realtimeSinceStartup + 1f / 60f - at < 60f)
+                Host.Frame();
+            Assert.False(GlobalCounter.refreshing);
+            string log = Capture(() => { KillPlayer(); Assert.True(GlobalCounter.refreshing); Host.Frame(); });
+            coins = Stats.Coins - coins;
+            Assert.Contains("www error with global counter", log);
+            Assert.False(GlobalCounter.refreshing);
+
+            // With the server, the next contact sends the coins given back, and the count shown rises.
+            UseServer(true);
+            NextContact();
+            Assert.Equal(total + (ulong)coins, ServerTotal());
+            GlobalCounter counter = GlobalCounter.instance;
+            Assert.Equal(total + (ulong)coins, counter.value_low + counter.value_delta);
+            Host.Frame();
+            ulong shown = GlobalCounter.value;
+            Assert.True(World.WaitFor(() => GlobalCounter.value > shown, 30f));
+        }
+        finally
+        {
+            UseServer(false);
+        }
+    }
+
+    static string Cache(string file) => Path.Combine(World.Instance.dataPath, "CrossPromoCache", file);
+
+    static readonly string[] promoted = { "dotdash", "hexfall", "tilttower" };
+
+    /// <summary>Fetches the promo list and pictures from the server into an emptied cache.</summary>
+    static void FetchPromos()
+    {
+        foreach (string f in Directory.GetFiles(Cache("")))
+            File.Delete(f);
+        UseServer(true);
+        CrossPromoManager.Init("com.example.loopmania", CrossPromoManager.SupportedPlatform.android);
+        Assert.True(World.WaitFor(Net(() => promoted.All(id => File.Exists(Cache("cp_full_" + id + ".jpg")))), 30f));
+    }
+
+    [Fact]
+    public void PromoListAndPicturesAreFetchedAndCached()
+    {
+        try
+        {
+            FetchPromos();
+
+            var list = (List<object>)Json.Deserialize(File.ReadAllText(Cache("crosspromo.json")));
+            Assert.Equal(promoted, list.Select(g => (string)((Dictionary<string, object>)g)["id"]));
+            // The screen is 1080 wide, so the full-size pictures are fetched.
+            foreach (string id in promoted)
+                Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", id + "-android-fullscreen.jpg")),
+                    File.ReadAllBytes(Cache("cp_full_" + id + ".jpg")));
+        }
+        finally
+        {
+            UseServer(false);
+        }
+    }
+
+    [Fact]
+    public void FullScreenAdShowsTheCachedPictureAndAClickOpensTheStore()
+    {
+        try
+        {
+            FetchPromos();
+        }
+        finally
+        {
+            UseServer(false);
+        }
+        FullScreenAd ad = World.Instance.scene.fullscreenAd;
+
+        // The next launch: Init reads the cache, and the promoted game's picture is shown.
+        CrossPromoManager.Init("com.example.loopmania", CrossPromoManager.SupportedPlatform.android);
+        CrossPromoManager.ShowFullScreen();
+        Assert.True(ad.container.activeSelf);
+        Assert.True(ad.picture.gameObject.activeSelf);
+        var expected = new Texture2D(2, 2);
+        Assert.True(expected.LoadImage(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "data", "dotdash-android-fullscreen.jpg"))));
+        Texture shown = ad.picture.material.mainTexture;
+        Assert.Equal((expected.width, expected.height), (shown.width, shown.height));
+
+        string log = Capture(() => Program.Click(World.Instance.ScreenOf(ad.picture.gameObject)));
+        Assert.Contains("[open url] market://details?id=com.pebblebench.dotdash", log);
+        Assert.False(ad.container.activeSelf);
+
+        // A click beside the picture closes it too, opening nothing.
+        CrossPromoManager.ShowFullScreen();
+        Assert.True(ad.container.activeSelf);
+        log = Capture(() => Program.Click(new Vector2(Screen.width - 5, 5)));
+        Assert.DoesNotContain("[open url]", log);
+        Assert.False(ad.container.activeSelf);
     }
 }

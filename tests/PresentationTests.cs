@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the player sees and hears: bonus texts, sounds, the circles drawn.
+/// </summary>
+public class PresentationTests
+{
+    [Fact]
+    public void BonusTextsOfOneFrameShowTogetherAndTheNextWaits()
+    {
+        World.Instance.NewGame();
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            HUD.ShowBonusText("DOUBLE");
+            HUD.ShowBonusText("PERFECT HIT");
+            Program.Wait(0.1f);
+            HUD.ShowBonusText("TRIPLE");
+            Program.Wait(0.3f);
+            Assert.DoesNotContain("TRIPLE", output.ToString());
+            Program.Wait(0.3f);
+        }
+        finally { Console.SetOut(console); }
+
+        Assert.Contains("[text] BonusText(Clone): DOUBLE / PERFECT HIT", output.ToString());
+        Assert.Contains("[text] BonusText(Clone): TRIPLE", output.ToString());
+    }
+
+    [Fact]
+    public void CoinPitchRisesWithTheStreakAndVoicesQueue()
+    {
+        World.Instance.NewGame();
+        AudioSource coin = GameObject.Find("SFX CoinCollected").GetComponent<AudioSource>();
+
+        Bonus.coinstreak = 17;
+        SoundManager.Play(SoundManager.SoundEvent.CoinCollected);
+        Assert.Equal(Mathf.Pow(1.059f, 2), coin.pitch, 4);
+        Assert.True(coin.isPlaying);
+
+        // Each voice waits for the one before it, less 0.2 s of overlap.
+        float delay = SoundManager.instance.voiceDelay;
+        SoundManager.Play(SoundManager.SoundEvent.Bonus_Double);
+        SoundManager.Play(SoundManager.SoundEvent.Bonus_Triple);
+        Assert.Equal(delay + 1.6f, SoundManager.instance.voiceDelay, 3);
+    }
+
+    [Fact]
+    public void DotsAndTheRingAreDrawnAsCircles()
+    {
+        World.Instance.NewGame();
+        Program.Wait(0.1f);
+
+        // Twelve vertices a circle: the player, sixteen coins and the ring at least, the coins
+        // behind on the background layer.
+        Assert.True(Game.Instance.el_Circles.mesh.VertexCount >= 12 * 2);
+        Assert.True(Game.Instance.el_Circles_bg.mesh.VertexCount >= 12 * 16);
+        Assert.NotEmpty(Ring.activerings);
+    }
+}
