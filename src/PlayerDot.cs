@@ -32,7 +32,7 @@ public class PlayerDot : Dot
 		position_circle = 0.25f;
 		position_height = ground_level;
 
-		maximum_speed = 0.25f;
+		maximum_speed = 0.5f;
 		falling_speed = 3f;
 		Zindex = 1;
 		color = Color.white;

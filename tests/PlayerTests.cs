@@ -55,8 +55,9 @@ public class PlayerTests
 
         Assert.True(World.WaitFor(() => p.Landed, 1f));
         Assert.InRange(Turn(angle, p.position_radians), Mathf.PI - 0.15f, Mathf.PI);
-        // 2 across the ring, and at least 1.5 run in the second before the jump.
-        Assert.InRange(Stats.Distance - distance, 3.5f, 5f);
+        // 2 across the ring, and the run of the second before the jump and of the game's start.
+        float lap = 2f * Mathf.PI * p.maximum_speed;
+        Assert.InRange(Stats.Distance - distance, 2f + lap, 2f + lap * 2f);
     }
 
     [Fact]
