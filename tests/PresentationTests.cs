@@ -11,7 +11,11 @@ public class PresentationTests
     [Fact]
     public void BonusTextsOfOneFrameShowTogetherAndTheNextWaits()
     {
+        // After game over no coin or kill adds a message of its own.
         World.Instance.NewGame();
+        PlayerDot.Instance.KilledBy(null);
+        Assert.True(World.WaitFor(() => Game.gameover, 0.2f));
+        Program.Wait(0.6f);
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
