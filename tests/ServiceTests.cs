@@ -153,7 +153,7 @@ public class ServiceTests
         foreach (string f in Directory.GetFiles(Cache("")))
             File.Delete(f);
         UseServer(true);
-        CrossPromoManager.Init("com.example.loopmania", CrossPromoManager.SupportedPlatform.android);
+        CrossPromoManager.Init("com.example.game", CrossPromoManager.SupportedPlatform.android);
         Assert.True(World.WaitFor(Net(() => promoted.All(id => File.Exists(Cache("cp_full_" + id + ".jpg")))), 30f));
     }
 
@@ -191,7 +191,7 @@ public class ServiceTests
         FullScreenAd ad = World.Instance.scene.fullscreenAd;
 
         // The next launch: Init reads the cache, and the promoted game's picture is shown.
-        CrossPromoManager.Init("com.example.loopmania", CrossPromoManager.SupportedPlatform.android);
+        CrossPromoManager.Init("com.example.game", CrossPromoManager.SupportedPlatform.android);
         CrossPromoManager.ShowFullScreen();
         Assert.True(ad.container.activeSelf);
         Assert.True(ad.picture.gameObject.activeSelf);
