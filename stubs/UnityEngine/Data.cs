@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     /// <summary>Kept in persistentDataPath/PlayerPrefs.txt, one "type TAB key TAB value" line per
     /// entry (backslash, tab and line breaks escaped); read on first use and again whenever
-    /// persistentDataPath changes, written on every change.</summary>
+    /// persistentDataPath changes, written by Save and when the application pauses, as on a phone.</summary>
     public static class PlayerPrefs
     {
         static Dictionary<string, object> values;
@@ -41,17 +41,9 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
 
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-                Save();
-        }
+        public static void DeleteKey(string key) => Values.Remove(key);
 
-        static void Set(string key, object value)
-        {
-            Values[key] = value;
-            Save();
-        }
+        static void Set(string key, object value) => Values[key] = value;
 
         public static void Save()
         {
