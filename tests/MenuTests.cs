@@ -1,20 +1,9 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-    static string Output(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try { action(); }
-        finally { Console.SetOut(console); }
-        return output.ToString();
-    }
-
     [Fact]
     public void MenuShowsAtOnceOrAnimatedAndHides()
     {
@@ -65,7 +54,7 @@ public class MenuTests
         Menu.Activate(true);
         Program.Wait(0.1f);
 
-        string output = Output(() => w.ClickButton("Rate"));
+        string output = World.Output(() => w.ClickButton("Rate"));
 
         Assert.Contains("[open url] market://details?id=" + w.scene.game.bundleID, output);
         Assert.Equal(1, PlayerPrefs.GetInt("UI.clicked.Rate"));
@@ -123,7 +112,7 @@ public class MenuTests
                 font.SetPixel(x, y, new Color((x / 4) / 10f, 1f - (x / 4) / 10f, 0.5f));
         w.scene.twitter.font = new[] { font, font };
 
-        string output = Output(() => w.ClickButton("Twitter"));
+        string output = World.Output(() => w.ClickButton("Twitter"));
 
         Texture2D picture = new Texture2D(2, 2);
         picture.LoadImage(File.ReadAllBytes(Path.Combine(w.dataPath, "scorebrag.png")));

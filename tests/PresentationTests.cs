@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -16,23 +14,19 @@ public class PresentationTests
         PlayerDot.Instance.KilledBy(null);
         Assert.True(World.WaitFor(() => Game.gameover, 0.2f));
         Program.Wait(0.6f);
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
+        string output = World.Output(() =>
         {
             HUD.ShowBonusText("DOUBLE");
             HUD.ShowBonusText("PERFECT HIT");
             Program.Wait(0.1f);
             HUD.ShowBonusText("TRIPLE");
             Program.Wait(0.3f);
-            Assert.DoesNotContain("TRIPLE", output.ToString());
-            Program.Wait(0.3f);
-        }
-        finally { Console.SetOut(console); }
+        });
+        Assert.DoesNotContain("TRIPLE", output);
+        output += World.Output(() => Program.Wait(0.3f));
 
-        Assert.Contains("[text] BonusText(Clone): DOUBLE / PERFECT HIT", output.ToString());
-        Assert.Contains("[text] BonusText(Clone): TRIPLE", output.ToString());
+        Assert.Contains("[text] BonusText(Clone): DOUBLE / PERFECT HIT", output);
+        Assert.Contains("[text] BonusText(Clone): TRIPLE", output);
     }
 
     [Fact]

@@ -54,15 +54,6 @@ public class ServiceTests
     /// <summary>A condition that also lets real time pass, for replies over the network.</summary>
     static Func<bool> Net(Func<bool> c) => () => { if (c()) return true; Thread.Sleep(2); return false; };
 
-    static string Capture(Action a)
-    {
-        TextWriter old = Console.Out;
-        var w = new StringWriter();
-        Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(old); }
-        return w.ToString();
-    }
-
     /// <summary>A new game until the player has collected some coins.</summary>
     static void PlayForCoins()
     {
@@ -84,7 +75,7 @@ public class ServiceTests
         PlayForCoins();
         Assert.True(Game.Score > 0);
 
-        string log = Capture(KillPlayer);
+        string log = World.Output(KillPlayer);
 
         Assert.Contains("[gpg] score LEADERBOARD_ID_SCORE " + Game.Score, log);
         Assert.Equal(Game.Score, PlayGameServices.Scores["LEADERBOARD_ID_SCORE"]);
@@ -122,7 +113,7 @@ public class ServiceTests
             while (Time.realtimeSinceStartup + 1f / 60f - at < 60f)
                 Host.Frame();
             Assert.False(GlobalCounter.refreshing);
-            string log = Capture(() => { KillPlayer(); Assert.True(GlobalCounter.refreshing); Host.Frame(); });
+            string log = World.Output(() => { KillPlayer(); Assert.True(GlobalCounter.refreshing); Host.Frame(); });
             coins = Stats.Coins - coins;
             Assert.Contains("www error with global counter", log);
             Assert.False(GlobalCounter.refreshing);
@@ -200,14 +191,14 @@ public class ServiceTests
         Texture shown = ad.picture.material.mainTexture;
         Assert.Equal((expected.width, expected.height), (shown.width, shown.height));
 
-        string log = Capture(() => Program.Click(World.Instance.ScreenOf(ad.picture.gameObject)));
+        string log = World.Output(() => Program.Click(World.Instance.ScreenOf(ad.picture.gameObject)));
         Assert.Contains("[open url] market://details?id=com.pebblebench.dotdash", log);
         Assert.False(ad.container.activeSelf);
 
         // A click beside the picture closes it too, opening nothing.
         CrossPromoManager.ShowFullScreen();
         Assert.True(ad.container.activeSelf);
-        log = Capture(() => Program.Click(new Vector2(Screen.width - 5, 5)));
+        log = World.Output(() => Program.Click(new Vector2(Screen.width - 5, 5)));
         Assert.DoesNotContain("[open url]", log);
         Assert.False(ad.container.activeSelf);
     }

@@ -57,6 +57,19 @@ public class World
     }
 
     /// <summary>
+    /// What the action printed: texts shown, log lines, URLs opened.
+    /// </summary>
+    public static string Output(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return output.ToString();
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds, at most the given seconds; true if it held.
     /// </summary>
     public static bool WaitFor(Func<bool> condition, float seconds)
