@@ -86,7 +86,7 @@ static class Server
                 Reply(ctx, 400, "text/plain", why);
                 return;
             }
-            ulong n = ulong.Parse(coinsText);
+            ulong n = (ulong)coins;
             total += n;
             recent.Enqueue((now, n));
             Console.WriteLine($"counter: accepted {n} coins from id={id}, total {total}");
