@@ -75,7 +75,7 @@ public class Achievements : MonoBehaviour
 			PlayGameServices.submitScore ("LEADERBOARD_ID_LEVEL", Game.Level, string.Empty);
 
 			// # FRIENDLIER
-			if (Game.Score == 1) { // first point
+			if (Game.Score >= 1) { // first point
 				PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_FIRST_POINT", true);
 			}
 		
@@ -178,32 +178,31 @@ public class Achievements : MonoBehaviour
 	
 	public static void OnScoreChange(int prev_Score){
 		
-		// Only the first matching branch runs, so one call unlocks at most one score achievement.
-		// A jump from 5 to 150 unlocks SCORE_10 and not SCORE_100. Each test needs prev_Score
-		// below the mark and Game.Score at or above it, so a threshold fires only on the change
-		// that crosses it.
+		// Every threshold is tested, so a jump from 5 to 150 unlocks SCORE_10 and SCORE_100. Each
+		// test needs prev_Score below the mark and Game.Score at or above it, so a threshold fires
+		// only on the change that crosses it.
 		if (prev_Score < 10 && Game.Score >= 10) { // 10
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_10", true);
 		}
-		else if (prev_Score < 100 && Game.Score >=100) { // 100
+		if (prev_Score < 100 && Game.Score >=100) { // 100
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_100", true);
 		}
-		else if (prev_Score < 250 && Game.Score >= 250) { // 250
+		if (prev_Score < 250 && Game.Score >= 250) { // 250
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_250", true);
 		}
-		else if (prev_Score < 500 && Game.Score >= 500) { // 500
+		if (prev_Score < 500 && Game.Score >= 500) { // 500
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_500", true);
 		}
-		else if (prev_Score < 1000 && Game.Score >= 1000) { // 1000
+		if (prev_Score < 1000 && Game.Score >= 1000) { // 1000
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_1000", true);
 		}
-		else if (prev_Score < 1500 && Game.Score >= 1500) { // 1500
+		if (prev_Score < 1500 && Game.Score >= 1500) { // 1500
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_1500", true);
 		}
-		else if (prev_Score < 2000 && Game.Score >= 2000) { // 2000
+		if (prev_Score < 2000 && Game.Score >= 2000) { // 2000
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_2000", true);
 		}
-		else if (prev_Score < 2500 && Game.Score >= 2500) { // 2500
+		if (prev_Score < 2500 && Game.Score >= 2500) { // 2500
 			PlayGameServices.unlockAchievement ("ACHIEVEMENT_ID_SCORE_2500", true);
 		}
 	}

@@ -55,7 +55,7 @@ public class Lerp
 		if(min<max)
 			return Mathf.Clamp01((value-min)/(max-min));
 		else if(min==max)
-			return min;
+			return value<min ? 0f : 1f;
 		else
 			return 1f-Mathf.Clamp01((value-max)/(min-max));;
 	}

@@ -147,7 +147,7 @@ public static class Misc
 	{
 		if(Single.IsNaN(t)) t = Game.timeElapsed;
 		// Lowered by half the height, so the range is -height/2 to height/2.
-		return SinWave(frequency,height,t+frequency*0.25f)-height*0.5f;
+		return SinWave(frequency,height,t+0.25f/frequency)-height*0.5f;
 	}
 	
 	/// <summary>

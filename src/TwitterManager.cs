@@ -75,6 +75,7 @@ public class TwitterManager : MonoBehaviour
 
         newtex.Apply();
         System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "scorebrag.png"), newtex.EncodeToPNG());
+        Destroy(newtex);
         Application.OpenURL("https://twitter.com/intent/tweet?text=" + System.Uri.EscapeDataString(text));
     }
 }

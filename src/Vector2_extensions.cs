@@ -126,11 +126,11 @@ public static class Vector2_extensions
 	/// </summary>
 	public static bool ClosestPoint(this Vector2 origin, Vector2 _true, Vector2 _false)
 	{
-		// because origin is just zero, the normal functions aren't very intuitive
-		var x = _true.x;
-		var y = _true.y;
-		var u = _false.x;
-		var v = _false.y;
+		// measured from origin
+		var x = _true.x - origin.x;
+		var y = _true.y - origin.y;
+		var u = _false.x - origin.x;
+		var v = _false.y - origin.y;
 		// Compares squared lengths; a tie returns false.
 		return x*x+y*y < u*u+v*v;
 	}
