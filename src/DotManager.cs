@@ -80,6 +80,7 @@ public class DotManager : MonoBehaviour
 	public static void Unspawn(Dot dot)
 	{
 		all.Remove(dot);
+		newdots.Remove(dot);
 		dot.OnRemoved();
 	}
 
@@ -100,7 +101,7 @@ public class DotManager : MonoBehaviour
 		if (value.recycle)
 			stack.Push(value);
 		else
-			Destroy(value);
+			Destroy(value.gameObject);
 	}
 
 	// ============ UNITY =============

@@ -148,6 +148,10 @@ public class EffectsLayer : MonoBehaviour {
         }
     }
 
+    void OnDestroy() {
+        Manager.list.Remove( this );
+    }
+
     public void Clear() {
         mesh.Clear();
     }

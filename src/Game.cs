@@ -742,7 +742,7 @@ public class Game : MonoBehaviour
         bonus.UpdateLogic();
 
         // Walks backward so a dot removing itself does not shift the dots still to be visited.
-        for (int i = dots.Count - 1; i >= 0; i = Math.Min(i - 1, dots.Count))
+        for (int i = dots.Count - 1; i >= 0; i = Math.Min(i - 1, dots.Count - 1))
             dots[i].UpdateLogic();
         #endregion
 

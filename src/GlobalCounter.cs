@@ -196,7 +196,7 @@ public class GlobalCounter : MonoBehaviour
         {
             // Reply fields are low, delta, period in seconds, and offset. Missing fields default
             // to delta 0, period 60 and offset 0.
-            string[] values = www.text.Split(new char[] {' ', '\n', '\r', ','});
+            string[] values = www.text.Split(new char[] {' ', '\n', '\r', ','}, StringSplitOptions.RemoveEmptyEntries);
 
             // Restarts the interpolation at p = 0.
             value_period_timerefreshed = Time.realtimeSinceStartup;

@@ -359,9 +359,9 @@ public struct Hexagon {
         }
 
         public static Ordinal FromCoordinates( Vector2 xy ) {
-            // Rows are RowHeight apart. The +0.5 and the half-tile shift per row turn tile centres
-            // into cell corners so Floor picks a row and column.
-            xy.y = ( xy.y + 0.5f ) / RowHeight;
+            // Rows are RowHeight apart. The +Radius (a tile's lower tip) and the half-tile shift per
+            // row turn tile centres into cell corners so Floor picks a row and column.
+            xy.y = ( xy.y + Radius ) / RowHeight;
             xy.x = xy.x / 1.0f + 0.5f - Mathf.Floor( xy.y ) * 0.5f;
 
             int rowIndex = Mathf.FloorToInt( xy.y );
@@ -451,8 +451,9 @@ public struct Hexagon {
         if ( xy.x < 0f )
             return false;
 
-        // Above the side's vertex height (Radius/2) the slanted edge loses 0.5 of x per 1/√3 of y.
-        return xy.x > ( xy.y - 0.28867513f ) * 2f;
+        // Above the side's vertex height (Radius/2) the slanted edge loses 0.5 of x per Radius/2 of
+        // y, a slope of √3.
+        return xy.x > ( xy.y - 0.28867513f ) * 1.7320508f;
     }
 
     public Vector2 GetVertex( int N ) {
@@ -472,12 +473,13 @@ public struct Hexagon {
     }
 
     public int PickEdge( Vector2 xy ) {
-        return PickEdge( Misc.ToRadians( xy ) );
+        return PickEdge( Misc.ToRadians( xy - Center ) );
     }
 
     public int PickVertex( float radians ) {
-        // Offset by 30 degrees so each vertex's sector is centred on it.
-        float vertex = radians / -1.0471976f + 0.5235988f;
+        // Vertex N sits at 90 - 60N degrees; offset by one sector so that, with CeilToInt, each
+        // vertex's sector is centred on it.
+        float vertex = radians / -1.0471976f + 1f;
         return Mathf.CeilToInt( vertex + 6f ) % 6;
     }
 

@@ -98,8 +98,7 @@ public partial struct LineSegment {
         if ( point.x > length ) {
             return ( point - new Vector2( length, 0f ) ).magnitude;
         }
-        // Between the ends, the signed perpendicular distance: positive on one side, negative on
-        // the other.
-        return point.y;
+        // Between the ends, the perpendicular distance, on either side.
+        return Mathf.Abs( point.y );
     }
 }

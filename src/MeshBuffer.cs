@@ -367,7 +367,7 @@ public class MeshBuffer
 			mesh.vertices = vertices;
 			if(TextureCount>0)	mesh.uv = uvcoords[0];
 			if(TextureCount>1)	mesh.uv2 = uvcoords[1];
-			if(TextureCount>2)	mesh.uv2 = uvcoords[2];
+			if(TextureCount>2)	mesh.uv3 = uvcoords[2];
 			mesh.colors = colors;
 			mesh.triangles = Triangles;
 			if(mesh.vertexCount>0)

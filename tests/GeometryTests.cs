@@ -70,4 +70,35 @@ public class GeometryTests
         Assert.Equal(t[3], t[6]);
         Assert.Equal(t[2], t[7]);
     }
+    [Fact]
+    public void HexagonContainsPicksAndMapsPointsNearItsVertices()
+    {
+        Hexagon h = new Hexagon(0, 0);
+        // Inside, below the top vertex; outside, beside it.
+        Assert.True(h.Contains(new Vector2(0, 0.55f)));
+        Assert.False(h.Contains(new Vector2(0.1f, 0.55f)));
+
+        // Below the centre tile's centre, above its lower tip: still the centre tile.
+        Hexagon.Ordinal o = Hexagon.Ordinal.FromCoordinates(new Vector2(0, -0.55f));
+        Assert.Equal((0, 0), (o.x, o.y));
+
+        // 50 degrees is nearest vertex 1 (30 degrees), not vertex 0 (90 degrees).
+        Assert.Equal(1, h.PickVertex(50f * Mathf.Deg2Rad));
+        Assert.Equal(0, h.PickVertex(80f * Mathf.Deg2Rad));
+
+        // The edge is picked from the hexagon's own centre: straight right of it is edge 1.
+        Hexagon away = new Hexagon(5, 5);
+        Assert.Equal(1, away.PickEdge(new Vector2(5.4f, 5)));
+        Assert.Equal(4, away.PickEdge(new Vector2(4.6f, 5)));
+    }
+
+    [Fact]
+    public void SegmentDistanceIsNeverNegative()
+    {
+        LineSegment s = new LineSegment(Vector2.zero, new Vector2(2, 0));
+
+        Assert.Equal(0.5f, s.DistanceTo(new Vector2(1, 0.5f)), 4);
+        Assert.Equal(0.5f, s.DistanceTo(new Vector2(1, -0.5f)), 4);
+        Assert.Equal(1f, s.DistanceTo(new Vector2(3, 0)), 4);
+    }
 }

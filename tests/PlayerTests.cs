@@ -189,4 +189,28 @@ public class PlayerTests
         Assert.True(World.WaitFor(() => near.height_offset == 0, 1f));
         Assert.False(p.Killed);
     }
+    /// <summary>A dot whose logic removes another dot and then itself.</summary>
+    class RemovesTwo : Dot
+    {
+        public Dot other;
+        public override void UpdateLogic() { DotManager.Unspawn(other); DotManager.Unspawn(this); }
+    }
+
+    [Fact]
+    public void DotsRemovedDuringTheirLogicLeaveTheListAndTheScene()
+    {
+        World.Instance.NewGame();
+        Enemy e = PlaceEnemy(P.position_circle + 0.5f);
+        GameObject enemy_object = e.gameObject;
+        RemovesTwo last = DotManager.Create<RemovesTwo>();
+        // Drawn over every other dot, so it is the last in the list and the first to run its logic.
+        last.Zindex = 100;
+        last.other = e;
+
+        string log = World.Output(() => Program.Wait(0.1f));
+
+        Assert.DoesNotContain("Exception", log);
+        Assert.DoesNotContain(e, DotManager.all);
+        Assert.True(enemy_object == null);
+    }
 }

@@ -59,4 +59,21 @@ public class PresentationTests
         Assert.True(Game.Instance.el_Circles_bg.mesh.VertexCount >= 12 * 16);
         Assert.NotEmpty(Ring.activerings);
     }
+    [Fact]
+    public void EffectsLayerUploadsEachUvSetAndLeavesTheListWhenDestroyed()
+    {
+        EffectsLayer layer = new GameObject("Layer").AddComponent<EffectsLayer>();
+        layer.AutoClear = false;
+        layer.mesh.TextureCount = 3;
+        layer.mesh.AddVertex(Vector3.zero, new Vector2(1, 0), new Vector2(2, 0), new Vector2(3, 0), Color.white);
+        Host.Frame();
+
+        Assert.Equal(new Vector2(2, 0), layer.mesh.mesh.uv2[0]);
+        Assert.Equal(new Vector2(3, 0), layer.mesh.mesh.uv3[0]);
+
+        Assert.Contains(layer, EffectsLayer.Manager.list);
+        Object.Destroy(layer.gameObject);
+        Host.Frame();
+        Assert.DoesNotContain(layer, EffectsLayer.Manager.list);
+    }
 }

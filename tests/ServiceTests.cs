@@ -26,10 +26,7 @@ public class ServiceTests
         get
         {
             if (web != null) return web;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             var p = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Server.dll")}\" {port}")
                 { RedirectStandardOutput = true, UseShellExecute = false });
             p.OutputDataReceived += (s, e) => { };
@@ -40,6 +37,15 @@ public class ServiceTests
                 try { ServerTotal(); return web; } catch (Exception) { }
             throw new Exception("server stand-in did not start");
         }
+    }
+
+    static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     /// <summary>The server's coin total, from a bare counter request ("low delta period offset").</summary>
@@ -81,6 +87,8 @@ public class ServiceTests
         Assert.Equal(Game.Score, PlayGameServices.Scores["LEADERBOARD_ID_SCORE"]);
         Assert.Equal(Game.Level, PlayGameServices.Scores["LEADERBOARD_ID_LEVEL"]);
         Assert.Contains("ACHIEVEMENT_ID_GAMES_PLAYED_1", PlayGameServices.UnlockedAchievements);
+        // Any score from one point up counts as the first point.
+        Assert.Contains("ACHIEVEMENT_ID_FIRST_POINT", PlayGameServices.UnlockedAchievements);
     }
 
     /// <summary>Runs frames until the counter starts a contact and has its answer; the contact's time.</summary>
@@ -134,6 +142,37 @@ public class ServiceTests
         }
     }
 
+    [Fact]
+    public void CounterReadsAReplyWithOneFieldALine()
+    {
+        // A counter that answers once, with each field on a line of its own.
+        var listener = new HttpListener();
+        string base_url = "http://127.0.0.1:" + FreePort();
+        listener.Prefixes.Add(base_url + "/");
+        listener.Start();
+        listener.BeginGetContext(r =>
+        {
+            HttpListenerContext ctx = listener.EndGetContext(r);
+            byte[] body = System.Text.Encoding.ASCII.GetBytes("1000\r\n50\r\n60\r\n0\r\n");
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+            ctx.Response.Close();
+        }, null);
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_WEB_BASE", base_url);
+            NextContact();
+            GlobalCounter counter = GlobalCounter.instance;
+            Assert.Equal((ulong)1000, counter.value_low);
+            Assert.Equal((ulong)50, counter.value_delta);
+            Assert.Equal(60f, counter.value_period_maximum);
+        }
+        finally
+        {
+            UseServer(false);
+            listener.Close();
+        }
+    }
+
     static string Cache(string file) => Path.Combine(World.Instance.dataPath, "CrossPromoCache", file);
 
     static readonly string[] promoted = { "dotdash", "hexfall", "tilttower" };
@@ -166,6 +205,27 @@ public class ServiceTests
         {
             UseServer(false);
         }
+    }
+
+    [Fact]
+    public void AFailedPictureDownloadKeepsItsOldTimestamp()
+    {
+        try
+        {
+            FetchPromos();
+        }
+        finally
+        {
+            UseServer(false);
+        }
+
+        // The cached list names a newer picture than the one kept, and the server cannot be reached.
+        PlayerPrefs.SetString("cp_timestamp_fs_dotdash", "older");
+        CrossPromoManager.Init("com.example.game", CrossPromoManager.SupportedPlatform.android);
+        Program.Wait(0.2f);
+
+        Assert.Equal("older", PlayerPrefs.GetString("cp_timestamp_fs_dotdash", ""));
+        Assert.True(File.Exists(Cache("cp_full_dotdash.jpg")));
     }
 
     [Fact]

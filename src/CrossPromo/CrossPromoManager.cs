@@ -180,13 +180,12 @@ namespace CrossPromo
                     if (string.IsNullOrEmpty(www.error))
                     {
                         File.WriteAllBytes(Application.persistentDataPath + "/CrossPromoCache/cp_full_" + games[i].id + ".jpg", www.bytes);
+                        games[i].lastTimestampFs = games[i].timestampFs;
                     }
                     else
                     {
                         Debug.LogError(www.error);
                     }
-
-                    games[i].lastTimestampFs = games[i].timestampFs;
 
                 }
             }

@@ -146,7 +146,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         Vector3[] vertices_ = new Vector3[0], normals_ = new Vector3[0];
-        Vector2[] uv_ = new Vector2[0], uv2_ = new Vector2[0];
+        Vector2[] uv_ = new Vector2[0], uv2_ = new Vector2[0], uv3_ = new Vector2[0];
         Color[] colors_ = new Color[0];
         Vector4[] tangents_ = new Vector4[0];
         int[] triangles_ = new int[0];
@@ -157,6 +157,7 @@ namespace UnityEngine
         public Vector3[] normals { get { return Dup(normals_); } set { normals_ = Dup(value); } }
         public Vector2[] uv { get { return Dup(uv_); } set { uv_ = Dup(value); } }
         public Vector2[] uv2 { get { return Dup(uv2_); } set { uv2_ = Dup(value); } }
+        public Vector2[] uv3 { get { return Dup(uv3_); } set { uv3_ = Dup(value); } }
         public Color[] colors { get { return Dup(colors_); } set { colors_ = Dup(value); } }
         public Vector4[] tangents { get { return Dup(tangents_); } set { tangents_ = Dup(value); } }
         public int[] triangles { get { return Dup(triangles_); } set { triangles_ = Dup(value); } }
@@ -165,7 +166,7 @@ namespace UnityEngine
         public void Clear()
         {
             vertices_ = normals_ = new Vector3[0];
-            uv_ = uv2_ = new Vector2[0];
+            uv_ = uv2_ = uv3_ = new Vector2[0];
             colors_ = new Color[0];
             tangents_ = new Vector4[0];
             triangles_ = new int[0];
