@@ -107,12 +107,12 @@ public class Coin : Pickup {
 
 			float sine_wave = Misc.SinWave( 1.2f, 1, Lerp.Linear( displacement, 0, 1 ) );
 
-			Vector2 offset_3 = new Vector2( distance.magnitude * displacement, sine_wave * 0.5f * Mathf.Sign( begin.x ) );
-			offset_3 = offset_3.Rotated( distance.Radians() );
+			Vector2 offset = new Vector2( distance.magnitude * displacement, sine_wave * 0.5f * Mathf.Sign( begin.x ) );
+			offset = offset.Rotated( distance.Radians() );
 
-			offset_3 += begin;
+			offset += begin;
 
-			UpdatePosition( time, offset_3 );
+			UpdatePosition( time, offset );
 
 			if( position_xy.y >= end.y ) {
 				DotManager.Unspawn( this );

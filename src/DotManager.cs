@@ -126,9 +126,9 @@ public class DotManager : MonoBehaviour
 		// Lower Zindex first, then larger radius first within the same Zindex.
 		all.Sort( (a,b) =>
 		{
-			int approach3 = a.Zindex.CompareTo(b.Zindex);
-			if (approach3 != 0)
-				return approach3;
+			int order = a.Zindex.CompareTo(b.Zindex);
+			if (order != 0)
+				return order;
 
 			return b.radius.CompareTo(a.radius);
 		});

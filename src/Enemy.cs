@@ -34,12 +34,12 @@ public class Enemy : Dot
 		
 		// =============== SIZE
 
-		float scale = Mathf.Max (0.15f, 0.25f * Mathf.Pow (0.975f, Game.Level));
-		float mult  = 0.45f;
+		float radius_min = Mathf.Max (0.15f, 0.25f * Mathf.Pow (0.975f, Game.Level));
+		float radius_max = 0.45f;
 
-		float dest_radius = 0.07f;
+		float radius_push = 0.07f;
 
-		radius = Lerp.Linear(Game.random_f, scale,mult);
+		radius = Lerp.Linear(Game.random_f, radius_min,radius_max);
 
 		int enemycount = 0;
 		float sum = 0;
@@ -55,8 +55,8 @@ public class Enemy : Dot
 			sum /= enemycount;
 			// The radius is pushed 0.07 away from the mean of the live enemies, then wrapped back
 			// into the range.
-			radius += dest_radius * Mathf.Sign(radius - sum);
-			radius = Lerp.Tile (radius, scale, mult);
+			radius += radius_push * Mathf.Sign(radius - sum);
+			radius = Lerp.Tile (radius, radius_min, radius_max);
 		}
 
 		// ============== APPEARENCE

@@ -404,8 +404,8 @@ public class Game : MonoBehaviour
                 }
             }
 
-            Texture2D tLine = tc.Apply();
-            el_Circles.material.SetTexture("_NoiseTex", tLine);
+            Texture2D tNoise = tc.Apply();
+            el_Circles.material.SetTexture("_NoiseTex", tNoise);
         }
         // create texture noise (end)
 
@@ -806,14 +806,14 @@ public class Game : MonoBehaviour
         particles_ring.emissionRate = excited * 100f;
 
         // do camera shake thing
-        Vector2 camGoobertshift = Vector2.zero;
+        Vector2 camera_adshift = Vector2.zero;
 
         // shift the camera down in landscape while ads are enabled
         if (Screen.width > Screen.height && !AdManager.ads_disabled)
         {
             // In landscape with ads, the camera shifts down by up to 0.2 units, fading out as the
             // menu comes in.
-            camGoobertshift.y -= 0.2f * (1f - Menu.animation);
+            camera_adshift.y -= 0.2f * (1f - Menu.animation);
         }
 
         // The camera eases toward camera_shake, and the shake shrinks by one unit per second of
@@ -822,8 +822,8 @@ public class Game : MonoBehaviour
         camera_shake = camera_shake.normalized * Mathf.Max(0f, camera_shake.magnitude - timeDelta);
 
         camera.transform.localPosition = new Vector3(
-             camGoobertshift.x + camera_position.x,
-             camGoobertshift.y + camera_position.y,
+             camera_adshift.x + camera_position.x,
+             camera_adshift.y + camera_position.y,
              camera.transform.localPosition.z);
         #endregion
 

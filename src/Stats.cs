@@ -36,7 +36,7 @@ public class Stats : MonoBehaviour
     static StoredValue Daily_DateStamp = new StoredValue("Stats.Daily_DateIndex");
     static StoredValue Daily_GamesPlayed_ = new StoredValue("Stats.Daily_GamesPlayed");
     static StoredValue Daily_Coins_ = new StoredValue("Stats.Daily_Coins");
-    static StoredValue Daily_TotalScore_ = new StoredValue("Stats.Daily_PointsScored");
+    static StoredValue Daily_PointsScored_ = new StoredValue("Stats.Daily_PointsScored");
     static StoredValue Daily_HighestScore_ = new StoredValue("Stats.Daily_HighestScore");
     static StoredValue Daily_HighestLevel_ = new StoredValue("Stats.Daily_HighestLevel");
     static StoredValue Daily_EnemiesKilled_ = new StoredValue("Stats.Daily_EnemiesKilled");
@@ -78,7 +78,7 @@ public class Stats : MonoBehaviour
 
     static public int Daily_GamesPlayed { get { RefreshDailyStats(); return Daily_GamesPlayed_.v; } set { RefreshDailyStats(); Daily_GamesPlayed_.v = value; } }
     static public int Daily_Coins { get { RefreshDailyStats(); return Daily_Coins_.v; } set { RefreshDailyStats(); Daily_Coins_.v = value; } }
-    static public int Daily_PointsScored { get { RefreshDailyStats(); return Daily_TotalScore_.v; } set { RefreshDailyStats(); Daily_TotalScore_.v = value; } }
+    static public int Daily_PointsScored { get { RefreshDailyStats(); return Daily_PointsScored_.v; } set { RefreshDailyStats(); Daily_PointsScored_.v = value; } }
     static public int Daily_HighestScore { get { RefreshDailyStats(); return Daily_HighestScore_.v; } set { RefreshDailyStats(); Daily_HighestScore_.v = value; } }
     static public int Daily_HighestLevel { get { RefreshDailyStats(); return Daily_HighestLevel_.v; } set { RefreshDailyStats(); Daily_HighestLevel_.v = value; } }
     static public int Daily_EnemiesKilled { get { RefreshDailyStats(); return Daily_EnemiesKilled_.v; } set { RefreshDailyStats(); Daily_EnemiesKilled_.v = value; } }

@@ -36,16 +36,16 @@ public class TwitterManager : MonoBehaviour
         for (int i = 0; i < scores.Count; i++)
         {
 
-            var sub = instance.font[i];
+            var digits = instance.font[i];
 
             var score = scores[i].ToString();
             Debug.Log(score);
 
-            int w = sub.width / 10;
-            int h = sub.height;
+            int w = digits.width / 10;
+            int h = digits.height;
 
-            int x = bg.height - (int)instance.center[i].y - h / 2;
-            int y = (int)instance.center[i].x - (w * score.Length / 2);
+            int y = bg.height - (int)instance.center[i].y - h / 2;
+            int x = (int)instance.center[i].x - (w * score.Length / 2);
 
             foreach (var c in score)
             {
@@ -53,16 +53,16 @@ public class TwitterManager : MonoBehaviour
                 {
                     for (int b = 0; b < h; b++)
                     {
-                        var col_sub = sub.GetPixel(a + (c - 48) * w, b);
-                        var col = newtex.GetPixel(y + a, x + b);
+                        var col_digit = digits.GetPixel(a + (c - 48) * w, b);
+                        var col = newtex.GetPixel(x + a, y + b);
 
-                        col = col * (1 - col_sub.a);
-                        col = col + col_sub * col_sub.a;
+                        col = col * (1 - col_digit.a);
+                        col = col + col_digit * col_digit.a;
                         col.a = 1;
-                        newtex.SetPixel(y + a, x + b, col);
+                        newtex.SetPixel(x + a, y + b, col);
                     }
                 }
-                y += w;
+                x += w;
             }
         }
 
