@@ -52,9 +52,8 @@ public struct Circle {
         // Scale comes from the length of the matrix's x axis only; a non-uniform y scale does not
         // change the radius.
         Vector2 sx = new Vector2( m[0],m[1] );
-        float sy = sx.magnitude;
 
-        radius *= sy;
+        radius *= sx.magnitude;
     }
     
     public Circle Transformed( Matrix4x4 m ) {

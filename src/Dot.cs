@@ -242,8 +242,7 @@ public class Dot : MonoBehaviour
 			{
 				if (current_speed != maximum_speed)
 				{
-					float speed = Mathf.Pow (acceleration, t);
-					speed = (acceleration * t);
+					float speed = acceleration * t;
 					if (current_speed < maximum_speed)
 					     current_speed = Mathf.Min (maximum_speed, current_speed + speed);
 					else current_speed = Mathf.Max (maximum_speed, current_speed - speed*4);

@@ -260,9 +260,7 @@ public class Game : MonoBehaviour
         // For example, a 512-wide texture at index 2.5 reads pixel floor(85.33 × 2.5) = 213.
         float f = t.width / 6f;
 
-        Color c = t.GetPixel(Mathf.FloorToInt(f * index), 0);
-
-        return c;
+        return t.GetPixel(Mathf.FloorToInt(f * index), 0);
     }
 
     public static bool gameover
@@ -777,12 +775,12 @@ public class Game : MonoBehaviour
             else if (d is Coin)
             {
                 // Only collidable coins, and only powerups that have landed, are spread apart.
-                dots_coin.Add(d as Coin);
+                dots_coin.Add(d);
             }
             else
                 if (d.Landed && d is Powerup)
                 {
-                    dots_powerup.Add(d as Powerup);
+                    dots_powerup.Add(d);
                 }
         }
 
@@ -988,7 +986,7 @@ public class Game : MonoBehaviour
 
             if (fScore > 1 || force_display)
             {
-                float scale = Lerp.sineInOut(((float)value) / 128f, 1f, 1.5f);
+                float scale = Lerp.sineInOut(value / 128f, 1f, 1.5f);
                 // The text shows the base value, with any multiplier above 1 shown as subtext such
                 // as "x1.5".
                 FloatingText o = Game.AddScoreText("+" + value, xy, scale);

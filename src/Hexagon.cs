@@ -313,8 +313,7 @@ public struct Hexagon {
                 // is the first RingN tiles of the ring.
                 int RingN = RingNumber;
                 int RingPosition = SpiralIndex - Hexagon.GetCirclePopulation( RingN - 1 );
-                int EdgeN = RingPosition / RingN;
-                return EdgeN;
+                return RingPosition / RingN;
             }
         }
 

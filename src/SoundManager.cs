@@ -57,7 +57,7 @@ public class SoundManager : MonoBehaviour
             if (type == SoundEvent.CoinCollected)
             {
                 var level = Bonus.coinstreak / 16;
-                sounds[type].Play(Mathf.Pow(1.059f, level + 1) * 1, 1 + ((Bonus.coinstreak % 16f) / 16f));
+                sounds[type].Play(Mathf.Pow(1.059f, level + 1), 1 + ((Bonus.coinstreak % 16f) / 16f));
             }
             else
                 sounds[type].Play();
