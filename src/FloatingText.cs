@@ -43,7 +43,7 @@ public class FloatingText : TextSprite
     {
 		FloatingText f;
     	if (pool.Count == 0)
-    	     f = Instantiate(HUD.Instance.floatingtext_template);
+    	     f = Instantiate(template);
     	else f = pool.Pop();
 
 		f.Reset();

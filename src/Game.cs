@@ -891,7 +891,7 @@ public class Game : MonoBehaviour
         {
             // Dividing by count − 1 makes the first and last vertices meet at 0 and 2π, giving 11
             // segments for the fan.
-            Vector2 normal = Misc.ToNormal((i / (float)(count - 1)) * 3.1415927f * 2);
+            Vector2 normal = Misc.ToNormal((i / (float)(count - 1)) * Mathf.PI * 2);
 
             Vector3 pos = center + normal * radius;
 

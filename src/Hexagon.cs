@@ -361,7 +361,7 @@ public struct Hexagon {
             // Rows are RowHeight apart. The +Radius (a tile's lower tip) and the half-tile shift per
             // row turn tile centres into cell corners so Floor picks a row and column.
             xy.y = ( xy.y + Radius ) / RowHeight;
-            xy.x = xy.x / 1.0f + 0.5f - Mathf.Floor( xy.y ) * 0.5f;
+            xy.x = xy.x / Width + 0.5f - Mathf.Floor( xy.y ) * 0.5f;
 
             int rowIndex = Mathf.FloorToInt( xy.y );
             int columnIndex = Mathf.FloorToInt( xy.x );

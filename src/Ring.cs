@@ -60,7 +60,7 @@ public class Ring : MonoBehaviour
         animation_duration = template.animation_duration;
         thickness = template.thickness;
 
-        for (int i = 0; i < 16; i++)
+        for (int i = 0; i < segment_speeds.Length; i++)
             segment_speeds[i] = Game.random_f * 0.5f + 1;
     }
 
